@@ -1302,7 +1302,7 @@ public partial class Game : MonoBehaviour
 		HighScoresScores.text = string.Empty;
 		
 		Loading.position = new Vector3(280 * Settings.Scale,-175 * Settings.Scale,1);
-		StartCoroutine("GetRank",0);
+		StartCoroutine("GetRank");
 	}
 	
 	public void UpdateVisibleScores(int IncrementStartingPoint)
@@ -1524,6 +1524,24 @@ public partial class Game : MonoBehaviour
 			LoginEmailText.fontSize = (int)(12 * Settings.Scale);
 	}
 
+	/// <summary>
+	/// True when every character is in StringCheck; an e-mail may also hold '.', '_', '-', '+' and exactly one '@'.
+	/// </summary>
+	public bool CheckCharacters(string Text, bool IsEmail)
+	{
+		string Allowed = new string(StringCheck);
+		if (IsEmail)
+			Allowed += "@._-+";
+
+		foreach (char Character in Text)
+		{
+			if (Allowed.IndexOf(Character) < 0)
+				return false;
+		}
+
+		return !IsEmail || Text.Split('@').Length == 2;
+	}
+
 	public void ShootParticle(Vector3 Location)
 	{
 		if (ScoreAtLastEmission < MainScore)
@@ -1705,7 +1723,7 @@ public partial class Game : MonoBehaviour
 			OfflineString + "\n\n\n\n" + WorldRank;
 	}
 
-	public IEnumerator ConnectionTimer(int ConnectionStartTime)
+	public IEnumerator ConnectionTimer(float ConnectionStartTime)
 	{
 		while (Time.time - ConnectionStartTime < 9)
 			yield return null;
