@@ -14,6 +14,13 @@ public class Jobs
 	}
 
 	[Fact]
+	public void ADealShowsTheGameOverAdOnlyAfterThirtySeconds()
+	{
+		Assert.DoesNotContain("ad Game Over", Run(Offline + "wait 20\ntap ButtonsReshuffle\n"));
+		Assert.Contains("ad Game Over\n", Run(Offline + "wait 31\ntap ButtonsReshuffle\n"));
+	}
+
+	[Fact]
 	public void SignPlayWithNoUserShowsTheLoginForm()
 	{
 		Assert.StartsWith(" LoginMenu\n", Last(Run(ToMenu + "tap SignPlay\nscreen\n")));

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, EmailAddress }
+	public enum TouchScreenKeyboardType { ASCIICapable, EmailAddress }
 
 	public static class Screen
 	{

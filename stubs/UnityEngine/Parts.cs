@@ -164,7 +164,6 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public int fontSize;
-		public Font font;
 	}
 
 	public class TextMesh : Component
@@ -183,7 +182,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public float volume = 1;
-		public AudioClip clip;
 		public void PlayOneShot(AudioClip clip) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
