@@ -25,6 +25,9 @@ public class Player
 	public Player(RuntimePlatform platform, bool gyro, string data, int seed)
 	{
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Time.deltaTime = 1.0f / 30;
+		UnityEngine.Screen.width = 1280;
+		UnityEngine.Screen.height = 720;
 		Application.platform = platform;
 		Application.persistentDataPath = data;
 		SystemInfo.supportsGyroscope = gyro;
@@ -52,7 +55,7 @@ public class Player
 		foreach (MoreApp app in App.MoreApps)
 			Gui(app.ImageName, typeof(GUITexture)).transform.parent = Groups["MoreMenu"].transform;
 		for (int i = 0; i < Textures.Count; i++)
-			Textures[i].pixelInset = new Rect(new[] { 0, 120, 1040, 1160 }[i % 4], i / 4 * 40, 110, 34);
+			Textures[i].pixelInset = new Rect(new[] { 0, 105, 1075, 1180 }[i % 4], i / 4 * 40, 100, 34);
 		TheGame.ButtonsEye.pixelInset = new Rect(240, 680, 800, 40);
 
 		List<GameObject> all = new List<GameObject>();

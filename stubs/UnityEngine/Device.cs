@@ -18,8 +18,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; set; }
+		public static int height { get; set; }
 		public static float dpi { get; set; }
 	}
 
@@ -78,8 +78,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static string persistentDataPath { get; set; } = ".";
+		public static RuntimePlatform platform { get; set; }
+		public static string persistentDataPath { get; set; }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
 	}
 

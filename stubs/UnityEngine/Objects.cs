@@ -230,7 +230,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; set; } = 1.0f / 30;
+		public static float deltaTime { get; set; }
 	}
 
 	// The host's side: Awake and Start each new behaviour, then Update, coroutines and InvokeRepeating, a frame at a time.
