@@ -69,16 +69,21 @@ public class Player
 		Engine.Frame();
 	}
 
+	// The group whose name, less "Menu", is the longest start of NAME.
 	Transform Parent(string name)
 	{
-		GameObject best = null;
+		Transform best = null;
+		int longest = -1;
 		foreach (GameObject group in Groups.Values)
 		{
 			string prefix = group.name.EndsWith("Menu") ? group.name.Substring(0, group.name.Length - 4) : group.name;
-			if (group.name != name && name.StartsWith(prefix) && (best == null || prefix.Length > best.name.Length - (best.name.EndsWith("Menu") ? 4 : 0)))
-				best = group;
+			if (group.name != name && name.StartsWith(prefix) && prefix.Length > longest)
+			{
+				best = group.transform;
+				longest = prefix.Length;
+			}
 		}
-		return best == null ? null : best.transform;
+		return best;
 	}
 
 	Component Gui(string name, Type type)
@@ -173,7 +178,7 @@ public class Player
 		return null;
 	}
 
-	static string CardName(GameObject card)
+	public static string CardName(GameObject card)
 	{
 		CardAction a = card.GetComponent<CardAction>();
 		return Ranks[a.Number - 1] + Suits[a.Suit];

@@ -151,8 +151,7 @@ public class Menus : MonoBehaviour
 		if (Name == "More")
 		{
 			foreach (MoreApp TheApp in App.MoreApps)
-				MoreMenu.transform.Find(TheApp.ImageName).gameObject.SetActive(StorePage(TheApp.AppleID,TheApp.BundleIDGoogle,TheApp.BundleIDAmazon,
-					TheApp.BundleIDWindowsStore,TheApp.BundleIDWindowsPhone) != string.Empty);
+				MoreMenu.transform.Find(TheApp.ImageName).gameObject.SetActive(AppPage(TheApp) != string.Empty);
 		}
 	}
 
@@ -230,8 +229,13 @@ public class Menus : MonoBehaviour
 		foreach (MoreApp TheApp in App.MoreApps)
 		{
 			if (TheApp.ImageName == Name)
-				Application.OpenURL(StorePage(TheApp.AppleID,TheApp.BundleIDGoogle,TheApp.BundleIDAmazon,TheApp.BundleIDWindowsStore,TheApp.BundleIDWindowsPhone));
+				Application.OpenURL(AppPage(TheApp));
 		}
+	}
+
+	string AppPage(MoreApp TheApp)
+	{
+		return StorePage(TheApp.AppleID,TheApp.BundleIDGoogle,TheApp.BundleIDAmazon,TheApp.BundleIDWindowsStore,TheApp.BundleIDWindowsPhone);
 	}
 
 	/// <summary>

@@ -31,7 +31,7 @@ public sealed class Scene
 		foreach (GameObject card in P.TheGame.CardArray)
 		{
 			CardAction other = card.GetComponent<CardAction>();
-			if ("A234567891JQK"[other.Number - 1] == name[0] && "SCHD"[other.Suit] == name[name.Length - 1])
+			if (Player.CardName(card) == name)
 			{
 				(other.Suit, other.Number, top.Suit, top.Number) = (top.Suit, top.Number, other.Suit, other.Number);
 				return;

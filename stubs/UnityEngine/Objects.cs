@@ -51,7 +51,11 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component c = (Component)Activator.CreateInstance(type);
+			return Attach((Component)Activator.CreateInstance(type));
+		}
+
+		Component Attach(Component c)
+		{
 			c.gameObject = this;
 			Components.Add(c);
 			if (c is MonoBehaviour)
@@ -81,13 +85,7 @@ namespace UnityEngine
 			copy.transform.Set(transform);
 			copy.transform.parent = parent;
 			for (int i = 1; i < Components.Count; i++)
-			{
-				Component c = Components[i].Clone();
-				c.gameObject = copy;
-				copy.Components.Add(c);
-				if (c is MonoBehaviour)
-					Engine.Behaviours.Add((MonoBehaviour)c);
-			}
+				copy.Attach(Components[i].Clone());
 			foreach (Transform child in transform)
 				child.gameObject.Copy(copy.transform);
 			return copy;
