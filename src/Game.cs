@@ -1825,7 +1825,8 @@ public partial class Game : MonoBehaviour
 			MainExperience += 50 * XPMultiplier;
 			GetLevel();
 			GameOverCrest1.texture = Crests[MainLevel - 1];
-			GameOverCrest2.texture = Crests[MainLevel];
+			if (MainLevel != MainMaxLevel)
+				GameOverCrest2.texture = Crests[MainLevel];
 			TotalXPEarned = 50;
 			
 			yield return new WaitForSeconds(0.01f);

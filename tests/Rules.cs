@@ -105,6 +105,24 @@ public class Rules : IClassFixture<Scene>
 		Assert.Equal("OpenURL market://details?id=com.evbebex.solitaireZen\n", output.ToString());
 	}
 
+	[Fact]
+	public void ALoggedInPlayerAtTheLastLevelSharesAndTheXPTextShowsTheFiftyMore()
+	{
+		FieldInfo name = typeof(Game).GetField("MainUsername", BindingFlags.Instance | BindingFlags.NonPublic);
+		name.SetValue(S.P.TheGame, "ALICE");
+		typeof(Game).GetField("MainExperience", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(S.P.TheGame, 6000000);
+		try
+		{
+			S.P.TheGame.StartCoroutine(S.P.TheGame.Share(false));
+			S.P.Run("wait 1");
+			Assert.Equal("6000050", S.P.TheGame.GameOverXPText.text);
+		}
+		finally
+		{
+			name.SetValue(S.P.TheGame, string.Empty);
+		}
+	}
+
 	[Theory]
 	[InlineData(0, 1)]
 	[InlineData(1001, 1)]

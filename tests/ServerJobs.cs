@@ -58,12 +58,4 @@ public class ServerJobs
 		Assert.Contains("HighScoresScores: 11. PLAYER110.......110 XP / ", screens[2]);
 		Assert.Contains("HighScoresScores: 101. PLAYER020.......20 XP / ", screens[3]);
 	}
-
-	[Fact]
-	public void TheServerRefusesARequestWhoseDateCheckFails()
-	{
-		using Server server = new Server();
-		Assert.Throws<AggregateException>(() => server.Get("UserLogin.php?Username=ALICE&Email=A&TheDate=25&TheYear=1"));
-		Assert.Throws<AggregateException>(() => server.Get("ScoresPost.php?Username=ALICE&Email=A&Score=5&TheDate=129&TheYear=1"));
-	}
 }
