@@ -715,7 +715,7 @@ public partial class Game : MonoBehaviour
 				else
 					ResetStack();
 			}
-			else if (Piles[TargetCardInfo[3]].Count == 0)
+			else if (Piles[TargetCardInfo[3]].Count == 0 && (!KingsOnlyOnLinePile || HeldCardInfo[1] == 13))
 			{
 				for (int i = 0; i < HeldCardInfo[4] + 1; i++)
 				{

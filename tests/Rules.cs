@@ -62,7 +62,7 @@ public class Rules : IClassFixture<Scene>
 	}
 
 	[Fact]
-	public void TableauTakesOppositeColourOneLowerAndFoundationsTakeTheSuitUpFromAce()
+	public void TableauTakesOppositeColourOneLowerEmptyColumnsOnlyKingsAndFoundationsTakeTheSuitUpFromAce()
 	{
 		S.Deal();
 		S.Top(1, "9H");
@@ -86,6 +86,9 @@ public class Rules : IClassFixture<Scene>
 		S.Top(7, "3S");
 		S.Drag("3S foundation1");
 		Assert.Equal(2, S.Count(8));
+		S.Top(7, "QD");
+		S.Drag("QD tableau1");
+		Assert.Equal(0, S.Count(1));
 		S.Top(7, "KD");
 		S.Drag("KD tableau1");
 		Assert.Equal(1, S.Count(1));
