@@ -1197,7 +1197,7 @@ public partial class Game : MonoBehaviour
 							else if (hit.collider.gameObject.name == "SignHighScores")
 								ShowHighScores();
 							else if (hit.collider.gameObject.name == "SignMore")
-								Menu.Sho("More");
+								Menu.Show("More");
 							else if (hit.collider.gameObject.name == "SignSettings")
 								ShowSettings();
 							else if (hit.collider.gameObject.name == "SignHelp")
@@ -2030,7 +2030,7 @@ public partial class Game : MonoBehaviour
 				OfflineMenu.SetActive(false);
 		}
 		else if (Name == "MoreBack")
-			Menu.Hid("More");
+			Menu.Hide("More");
 		else if (Name == "ViewingAngleExit")
 		{
 			ViewingAngleMenu.SetActive(false);

@@ -144,7 +144,7 @@ public class Menus : MonoBehaviour
 		return null;
 	}
 
-	public void Sho(string Name)
+	public void Show(string Name)
 	{
 		FindMenu(Name).SetActive(true);
 
@@ -155,7 +155,7 @@ public class Menus : MonoBehaviour
 		}
 	}
 
-	public void Hid(string Name)
+	public void Hide(string Name)
 	{
 		FindMenu(Name).SetActive(false);
 	}
