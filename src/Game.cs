@@ -285,7 +285,6 @@ public partial class Game : MonoBehaviour
 		AnimatingCardsObjects = new List<GameObject>();
 		AnimatingCardsPositions = new List<Vector3>();
 
-		Piles = new List<GameObject>[13];
 		Piles = new List<GameObject>[] { PileMain, Pile1, Pile2, Pile3, Pile4, Pile5, Pile6, Pile7, PileWin1, PileWin2, PileWin3, PileWin4, PileBurn};
 
 
@@ -340,8 +339,6 @@ public partial class Game : MonoBehaviour
 		}
 
 		//Setup Variables
-		StringCheck = new char[62];
-
 		StringCheck = new char[] {'q', 'w', 'e', 'r', 't', 'y', 'u', 'i', 'o', 'p', 'a', 's', 'd', 'f', 'g', 'h', 'j', 'k', 'l', 'z', 'x', 'c', 'v', 'b', 'n', 'm', 'Q', 'W', 'E', 'R', 'T', 'Y', 'U', 'I', 'O', 'P', 'A', 'S', 'D', 'F', 'G', 'H', 'J', 'K', 'L', 'Z', 'X', 'C', 'V', 'B', 'N', 'M', 
 			'1','2','3','4','5','6','7','8','9','0'};
 
@@ -581,8 +578,7 @@ public partial class Game : MonoBehaviour
 
 							TheShadow.enabled = true;
 							Color NewColor = TheShadow.sharedMaterial.color;
-							float CurrentAlpha = 1.0f;
-							NewColor.a = CurrentAlpha;
+							NewColor.a = 1.0f;
 							TheShadow.sharedMaterial.color = NewColor;
 						}
 					}
@@ -772,8 +768,7 @@ public partial class Game : MonoBehaviour
 				
 				TheShadow.enabled = true;
 				Color NewColor = TheShadow.sharedMaterial.color;
-				float CurrentAlpha = 1.0f;
-				NewColor.a = CurrentAlpha;
+				NewColor.a = 1.0f;
 				TheShadow.sharedMaterial.color = NewColor;
 			}
 			
@@ -924,13 +919,11 @@ public partial class Game : MonoBehaviour
 
 	public void ShowSettings()
 	{
-		bool True = true;
-		
 		SettingsMenu.SetActive(true);
 
 		if (SystemInfo.supportsGyroscope)
 		{
-			if (Gyro.UseGyro == True)
+			if (Gyro.UseGyro)
 			{
 				SettingsUseGyroNo.gameObject.SetActive(false);
 				SettingsUseGyroYes.gameObject.SetActive(true);
@@ -1029,8 +1022,7 @@ public partial class Game : MonoBehaviour
 				
 				TheShadow.enabled = true;
 				Color NewColor = TheShadow.sharedMaterial.color;
-				float CurrentAlpha = 1.0f;
-				NewColor.a = CurrentAlpha;
+				NewColor.a = 1.0f;
 				TheShadow.sharedMaterial.color = NewColor;
 			}
 			
@@ -1074,7 +1066,7 @@ public partial class Game : MonoBehaviour
 		float InitialAngle = TheCard.transform.eulerAngles.z;
 		float CurrentAngle = InitialAngle;
 		
-		float HeightOffset = new float();
+		float HeightOffset = 0;
 		
 		int Counter = 0;
 		
@@ -1336,7 +1328,7 @@ public partial class Game : MonoBehaviour
 		
 		WWW www = new WWW(url);
 		
-		print("http://games.example/solitaire-zen/GetHighScores.php?Username=" + MainUsername + "&ScoreList=" + (ScoresArray.length / 2));
+		print(url);
 		
 		yield return www;
 		
@@ -1556,17 +1548,11 @@ public partial class Game : MonoBehaviour
 	public int[] GetPile(GameObject message,bool message2)
 	{
 		int MyInfoNumber = 0;
-		int MyInfoNumber2 = 0;
 		int MyInfoNumber3 = 0;
 		int MyInfoNumber4 = 0;
 		
-		bool is_true = true;
-		
 		if (!message2)
 		{
-			MyInfoNumber = 0;
-			MyInfoNumber2 = 0;
-			
 			if (message.transform.eulerAngles.z == 0)
 				MyInfoNumber = 1;
 				
@@ -1593,7 +1579,7 @@ public partial class Game : MonoBehaviour
 						i = 11;
 				}
 						
-				if (message2 == is_true)
+				if (message2)
 				{
 					return new int[]{0,0,0,i,0};
 				}
@@ -1614,7 +1600,7 @@ public partial class Game : MonoBehaviour
 			}
 		}
 	
-		return new int[]{0,0,0,MyInfoNumber2,0};
+		return new int[]{0,0,0,0,0};
 	}
 
 	public void CheckGameOverAd()
@@ -1632,8 +1618,6 @@ public partial class Game : MonoBehaviour
 
 	public void GameOver(bool WonGame)
 	{
-		bool is_true = true;
-		
 		GameOverMenu.SetActive(true);
 
 		FlashAutoComplete = false;
@@ -1650,7 +1634,7 @@ public partial class Game : MonoBehaviour
 
 		Loading.position = new Vector3(68 * Settings.Scale,-162 * Settings.Scale,1);
 
-		if (WonGame == is_true)
+		if (WonGame)
 		{
 			Saver.Set("TotalWins",Saver.GetInt("TotalWins") + 1);
 			
