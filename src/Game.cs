@@ -207,7 +207,7 @@ public partial class Game : MonoBehaviour
 
 	public void Start()
 	{
-		Menu = (Menus)GetComponent(typeof(Menus));
+		Menu = GetComponent<Menus>();
 		
 		CameraGUI.orthographicSize = Screen.height;
 		
@@ -318,23 +318,23 @@ public partial class Game : MonoBehaviour
 
 			if (i < 13)
 			{
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Suit = 0;
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Number = i + 1;
+				CardArray[i].GetComponent<CardAction>().Suit = 0;
+				CardArray[i].GetComponent<CardAction>().Number = i + 1;
 			}
 			else if (i < 26)
 			{
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Suit = 1;
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Number = i - 13 + 1;
+				CardArray[i].GetComponent<CardAction>().Suit = 1;
+				CardArray[i].GetComponent<CardAction>().Number = i - 13 + 1;
 			}
 			else if (i < 39)
 			{
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Suit = 2;
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Number = i - 26 + 1;
+				CardArray[i].GetComponent<CardAction>().Suit = 2;
+				CardArray[i].GetComponent<CardAction>().Number = i - 26 + 1;
 			}
 			else if (i < 52)
 			{
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Suit = 3;
-				((CardAction)CardArray[i].GetComponent(typeof(CardAction))).Number = i - 39 + 1;
+				CardArray[i].GetComponent<CardAction>().Suit = 3;
+				CardArray[i].GetComponent<CardAction>().Number = i - 39 + 1;
 			}
 		}
 
@@ -574,7 +574,7 @@ public partial class Game : MonoBehaviour
 						
 						foreach (Transform child in TheCard.transform)
 						{
-							MeshRenderer TheShadow = (MeshRenderer)child.gameObject.renderer;
+							Renderer TheShadow = child.gameObject.renderer;
 
 							TheShadow.enabled = true;
 							Color NewColor = TheShadow.sharedMaterial.color;
@@ -679,8 +679,8 @@ public partial class Game : MonoBehaviour
 		if (Piles[TargetCardInfo[3]].Count != 0)
 		{
 			TheTarget = Piles[TargetCardInfo[3]][Piles[TargetCardInfo[3]].Count-1];
-			TargetCardInfo[0] = ((CardAction)TheTarget.GetComponent(typeof(CardAction))).Suit;
-			TargetCardInfo[1] = ((CardAction)TheTarget.GetComponent(typeof(CardAction))).Number;
+			TargetCardInfo[0] = TheTarget.GetComponent<CardAction>().Suit;
+			TargetCardInfo[1] = TheTarget.GetComponent<CardAction>().Number;
 			
 			if (TheTarget.transform.eulerAngles.z == 0)
 				TargetCardInfo[2] = 1;
@@ -764,7 +764,7 @@ public partial class Game : MonoBehaviour
 			
 			foreach (Transform child in TheCard.transform)
 			{
-				MeshRenderer TheShadow = (MeshRenderer)child.gameObject.renderer;
+				Renderer TheShadow = child.gameObject.renderer;
 				
 				TheShadow.enabled = true;
 				Color NewColor = TheShadow.sharedMaterial.color;
@@ -1018,7 +1018,7 @@ public partial class Game : MonoBehaviour
 			
 			foreach (Transform child in TheTarget4.transform)
 			{
-				MeshRenderer TheShadow = (MeshRenderer)child.gameObject.renderer;
+				Renderer TheShadow = child.gameObject.renderer;
 				
 				TheShadow.enabled = true;
 				Color NewColor = TheShadow.sharedMaterial.color;
@@ -1050,7 +1050,7 @@ public partial class Game : MonoBehaviour
 
 	public IEnumerator AnimateCard(int TheIndex)
 	{
-		MeshRenderer TheShadowRenderer = null;
+		Renderer TheShadowRenderer = null;
 		Material TheShadowMaterial = null;
 
 		GameObject TheCardObject = AnimatingCardsObjects[TheIndex];
@@ -1059,7 +1059,7 @@ public partial class Game : MonoBehaviour
 		
 		foreach (Transform child in TheCard)
 		{
-			TheShadowRenderer = (MeshRenderer)child.gameObject.renderer;
+			TheShadowRenderer = child.gameObject.renderer;
 			TheShadowMaterial = TheShadowRenderer.sharedMaterial;
 		}
 		
@@ -1339,7 +1339,7 @@ public partial class Game : MonoBehaviour
 
 		if (www.error == null)
 		{
-			Array AllData = (Array)www.text.Split(","[0]);
+			Array AllData = (Array)www.text.Split(',');
 
 			if (MainUsername != string.Empty)
 				HighScoresScoreText.text = AllData[0] + " (" + AllData[1] + " XP)";
@@ -1556,8 +1556,8 @@ public partial class Game : MonoBehaviour
 			if (message.transform.eulerAngles.z == 0)
 				MyInfoNumber = 1;
 				
-			MyInfoNumber3 = ((CardAction)(message.GetComponent(typeof(CardAction)))).Suit;
-			MyInfoNumber4 = ((CardAction)(message.GetComponent(typeof(CardAction)))).Number;
+			MyInfoNumber3 = message.GetComponent<CardAction>().Suit;
+			MyInfoNumber4 = message.GetComponent<CardAction>().Number;
 		}
 		
 		for (int i = 0; i < StackPositions.Length; i++)
@@ -1747,7 +1747,7 @@ public partial class Game : MonoBehaviour
 		
 		if (www.error == null)
 		{
-			Array AllData = (Array)www.text.Split(","[0]);
+			Array AllData = (Array)www.text.Split(',');
 			
 			WorldRank = int.Parse((string)AllData[0]).ToString("n0");
 			MainExperience = int.Parse((string)AllData[1]);
