@@ -128,7 +128,7 @@ public partial class Game : MonoBehaviour
 	Vector3[] HeldCardInitialPositions;
 
 	LayerMask GroundMask;
-	LayerMask GroundMask2;
+	LayerMask CardMask;
 	float[] StackPositions;
 	float AnimationSpeed;
 
@@ -218,7 +218,7 @@ public partial class Game : MonoBehaviour
 		StackSpacing = 520;
 		
 		GroundMask = 1<<8;
-		GroundMask2 = 1<<9;
+		CardMask = 1<<9;
 		
 		StackPositions = new float[12];
 		HeldCard = new Transform[13];
@@ -453,16 +453,16 @@ public partial class Game : MonoBehaviour
 							YUsable = Mathf.Lerp(YUsable,(Input.mousePosition.y - Screen.height/2) / Settings.DPI,Time.deltaTime * 20);
 						}
 						
-						Quaternion Rotated1 = transform.rotation;
+						Quaternion CurrentRotation = transform.rotation;
 						
 						transform.eulerAngles = new Vector3(CameraOffsetX + YUsable * -3 - (LongestUsable+3) * 18 - 12, CameraOffsetY, 0);
 						transform.Rotate(new Vector3(0,XUsable * 2,XUsable * -3));
 						
-						Quaternion Rotated2 = transform.rotation;
+						Quaternion TargetRotation = transform.rotation;
 						
-						transform.rotation = Rotated1;
+						transform.rotation = CurrentRotation;
 						
-						transform.rotation = Quaternion.Lerp(transform.rotation, Rotated2, Time.deltaTime * 3);
+						transform.rotation = Quaternion.Lerp(transform.rotation, TargetRotation, Time.deltaTime * 3);
 
 
 						if (transform.position.x < 10 && Input.mousePosition.y > Screen.height - 50 * Settings.Scale)
@@ -525,7 +525,7 @@ public partial class Game : MonoBehaviour
 				
 				RaycastHit hit = new RaycastHit();
 				Ray ray = camera.ScreenPointToRay(TouchPosition);
-				if (Physics.Raycast(ray, out hit, 300, GroundMask2))
+				if (Physics.Raycast(ray, out hit, 300, CardMask))
 				{
 					HeldCardInfo = GetPile(hit.collider.gameObject,false);
 
@@ -607,13 +607,13 @@ public partial class Game : MonoBehaviour
 
 							for (int i = 0; i < TotalCards; i++)
 							{
-								GameObject TheTarget5 = Piles[12][Piles[12].Count - 1];
+								GameObject TheCard = Piles[12][Piles[12].Count - 1];
 
-								Piles[0].Add(TheTarget5);
+								Piles[0].Add(TheCard);
 								Piles[12].RemoveAt(Piles[12].Count - 1);
 								
-								TheTarget5.transform.position = new Vector3(XOffset + DeckOffset, i/StackSpacing + YOffset, ZOffset);
-								TheTarget5.transform.eulerAngles = new Vector3(CardTilt,0,179.9f);
+								TheCard.transform.position = new Vector3(XOffset + DeckOffset, i/StackSpacing + YOffset, ZOffset);
+								TheCard.transform.eulerAngles = new Vector3(CardTilt,0,179.9f);
 							}
 						}
 					}
@@ -982,18 +982,18 @@ public partial class Game : MonoBehaviour
 
 	public void LongestPile()
 	{
-		float Criteria1 = -999.0f;
-		float Criteria2 = 999.0f;
+		float MaxZ = -999.0f;
+		float MinZ = 999.0f;
 		
 		for (int i = 0; i < CardArray.Length; i++)
 		{
-			if (CardArray[i].transform.position.z < Criteria2)
-				Criteria2 = CardArray[i].transform.position.z;
-			if (CardArray[i].transform.position.z > Criteria1)
-				Criteria1 = CardArray[i].transform.position.z;
+			if (CardArray[i].transform.position.z < MinZ)
+				MinZ = CardArray[i].transform.position.z;
+			if (CardArray[i].transform.position.z > MaxZ)
+				MaxZ = CardArray[i].transform.position.z;
 		}
 
-		Longest = (Criteria1 + Criteria2) / 2;
+		Longest = (MaxZ + MinZ) / 2;
 	}
 
 	public IEnumerator TouchedDeck(string GoInstantly)
@@ -1011,12 +1011,12 @@ public partial class Game : MonoBehaviour
 				yield break;
 			}
 			
-			GameObject TheTarget4 = Piles[0][Piles[0].Count - 1];
+			GameObject TheCard = Piles[0][Piles[0].Count - 1];
 			
-			Piles[12].Add(TheTarget4);
+			Piles[12].Add(TheCard);
 			Piles[0].RemoveAt(Piles[0].Count - 1);
 			
-			foreach (Transform child in TheTarget4.transform)
+			foreach (Transform child in TheCard.transform)
 			{
 				Renderer TheShadow = child.gameObject.renderer;
 				
@@ -1026,7 +1026,7 @@ public partial class Game : MonoBehaviour
 				TheShadow.sharedMaterial.color = NewColor;
 			}
 			
-			SetupAnimation(TheTarget4.transform,new Vector3(XOffset,YOffset + Piles[12].Count/StackSpacing,TheTarget4.transform.position.z));
+			SetupAnimation(TheCard.transform,new Vector3(XOffset,YOffset + Piles[12].Count/StackSpacing,TheCard.transform.position.z));
 			
 			DeckCounter++;
 			
@@ -1482,7 +1482,7 @@ public partial class Game : MonoBehaviour
 		}
 	}
 	
-	public void VerifyUsername(string message)
+	public void VerifyUsername(string Username)
 	{
 		UserTextLastFrame = LoginUserText.text;
 
@@ -1495,7 +1495,7 @@ public partial class Game : MonoBehaviour
 			LoginUserTextSmall.text = "MUST BE BETWEEN 4 AND 13 CHARACTERS";
 	}
 
-	public void VerifyEmail(string message)
+	public void VerifyEmail(string Email)
 	{
 		EmailTextLastFrame = LoginEmailText.text;
 		
@@ -1545,27 +1545,27 @@ public partial class Game : MonoBehaviour
 		ScoreAtLastEmission = MainScore;
 	}
 
-	public int[] GetPile(GameObject message,bool message2)
+	public int[] GetPile(GameObject TheCard,bool PileOnly)
 	{
-		int MyInfoNumber = 0;
-		int MyInfoNumber3 = 0;
-		int MyInfoNumber4 = 0;
+		int FaceUp = 0;
+		int Suit = 0;
+		int Number = 0;
 		
-		if (!message2)
+		if (!PileOnly)
 		{
-			if (message.transform.eulerAngles.z == 0)
-				MyInfoNumber = 1;
+			if (TheCard.transform.eulerAngles.z == 0)
+				FaceUp = 1;
 				
-			MyInfoNumber3 = message.GetComponent<CardAction>().Suit;
-			MyInfoNumber4 = message.GetComponent<CardAction>().Number;
+			Suit = TheCard.GetComponent<CardAction>().Suit;
+			Number = TheCard.GetComponent<CardAction>().Number;
 		}
 		
 		for (int i = 0; i < StackPositions.Length; i++)
 		{
-			if (message.transform.position.x > StackPositions[i] - 0.5f/HorizontalSpacing &&
-			    message.transform.position.x < StackPositions[i] + 0.5f/HorizontalSpacing)
+			if (TheCard.transform.position.x > StackPositions[i] - 0.5f/HorizontalSpacing &&
+			    TheCard.transform.position.x < StackPositions[i] + 0.5f/HorizontalSpacing)
 			{
-				if (message.transform.position.z > ZOffset + LinePilesOffset/2)
+				if (TheCard.transform.position.z > ZOffset + LinePilesOffset/2)
 				{
 					if (i == 1)
 						i = 12;
@@ -1579,21 +1579,21 @@ public partial class Game : MonoBehaviour
 						i = 11;
 				}
 						
-				if (message2)
+				if (PileOnly)
 				{
 					return new int[]{0,0,0,i,0};
 				}
 				else if (i == 12)//Return the last thing on top right
 				{
-					return new int[]{MyInfoNumber3,MyInfoNumber4,1,i,0};
+					return new int[]{Suit,Number,1,i,0};
 				}
 				else
 				{
 					for (int j = 0; j < Piles[i].Count; j++)
 					{
-						if (Piles[i][j] == message)
+						if (Piles[i][j] == TheCard)
 						{
-							return new int[]{MyInfoNumber3,MyInfoNumber4,MyInfoNumber,i,Piles[i].Count-1-j};
+							return new int[]{Suit,Number,FaceUp,i,Piles[i].Count-1-j};
 						}
 					}
 				}
@@ -1823,12 +1823,12 @@ public partial class Game : MonoBehaviour
 
 	public void PlaySound(int Category)
 	{
-		int TotalNoise = Random.Range(0,4);
+		int SoundIndex = Random.Range(0,4);
 
 		if (Category == 0)
-			AudioSource.PlayClipAtPoint(FlipSounds[TotalNoise],Vector3.zero);
+			AudioSource.PlayClipAtPoint(FlipSounds[SoundIndex],Vector3.zero);
 		else
-			AudioSource.PlayClipAtPoint(SlideSounds[TotalNoise],Vector3.zero);
+			AudioSource.PlayClipAtPoint(SlideSounds[SoundIndex],Vector3.zero);
 	}
 
 	public void ButtonWasPressed(string Name)
