@@ -106,7 +106,7 @@ public class Player
 		return g;
 	}
 
-	static Renderer Look(GameObject g)
+	static Renderer AddRenderer(GameObject g)
 	{
 		Renderer r = g.AddComponent<MeshRenderer>();
 		r.sharedMaterial = new Material();
@@ -145,10 +145,10 @@ public class Player
 		{
 			GameObject card = Box(name, 9, away, new Vector3(1, 1, 1));
 			card.AddComponent<CardAction>();
-			Look(card);
+			AddRenderer(card);
 			GameObject shadow = new GameObject("Shadow");
 			shadow.transform.parent = card.transform;
-			Look(shadow);
+			AddRenderer(shadow);
 			return card;
 		}
 		if (name == "Emitter")
@@ -164,7 +164,7 @@ public class Player
 			GameObject g = new GameObject(name);
 			g.transform.position = away;
 			if (name == "Loading")
-				Look(g);
+				AddRenderer(g);
 			return g.transform;
 		}
 		if (type == typeof(Camera) || type == typeof(AudioSource) || type == typeof(TextMesh))
@@ -174,7 +174,7 @@ public class Player
 			return g.AddComponent(type);
 		}
 		if (type == typeof(Renderer))
-			return Look(new GameObject(name));
+			return AddRenderer(new GameObject(name));
 		return null;
 	}
 
